@@ -1,0 +1,118 @@
+using System;
+using System.Data;
+using Cymevio.Database.Monitor;
+using Cymevio.Database.Provider;
+
+namespace Cymevio.Database.Monitoring.Monitors.SQLServer
+{
+    /// <summary>
+    /// Lists cached plans reused more than 10 times whose plan has a Table Scan with a predicate
+    /// and a statement subtree cost above 1. The result has one row per predicate text.
+    /// </summary>
+    public class ExpensiveStoredProcSQLServer : MonitorItem
+    {
+        DataTable result = new DataTable("CPU");
+        public ExpensiveStoredProcSQLServer()
+        {
+            this.Title = "Expensive Stored Procedures";
+            this.Visualize = VisualizeStyle.Table;
+        }
+
+        /// <summary>
+        /// The batch runs at READ UNCOMMITTED so reading the plan views takes no shared locks. The
+        /// top 50 rows by estimated rows are grouped by ExpensivePredicate. Each column is the
+        /// maximum within its group, so the values in one output row can come from different plans.
+        /// GrossCost is round(max SubTreeCost * max UseCounts, 3); for example, 2.5 * 40 gives 100.
+        /// </summary>
+        public override DataTable GetMonitorData(DatabaseProvider provider)
+        {
+            string sql = @"
+
+SET TRANSACTION ISOLATION LEVEL READ UNCOMMITTED ;
+declare @result table 
+(
+		--QueryPlan xml,
+		ExpensivePredicate nvarchar(max),			
+		EstimateCPU nvarchar(30),				
+		EstimatedRows float,
+		PhysicalOp nvarchar(30),
+		LogicalOp nvarchar(30),
+		EstimateIO nvarchar(30),		
+        PlanHandle varbinary(100),
+        [Statement] nvarchar(max),
+        OptimizationLevel nvarchar(30),
+        SubTreeCost float,
+        UseCounts int, 
+        SizeInBytes int
+);
+
+WITH XMLNAMESPACES (DEFAULT 'http://schemas.microsoft.com/sqlserver/2004/07/showplan'),
+core AS (
+        SELECT
+                --eqp.query_plan AS [QueryPlan],				
+                ecp.plan_handle [PlanHandle],
+                q.[Text] AS [Statement],				
+				t.value('(@ScalarString)[1]', 'nvarchar(1024)') ExpensivePredicate,
+				ISNULL(CAST(r.value('(@EstimateRows)[1]', 'VARCHAR(128)') as float),0) as EstimatedRows,				
+				r.value('(@PhysicalOp)[1]', 'nvarchar(30)') PhysicalOp,
+				r.value('(@LogicalOp)[1]', 'nvarchar(30)') LogicalOp,
+				r.value('(@EstimateIO)[1]', 'nvarchar(30)') EstimateIO,
+				r.value('(@EstimateCPU)[1]', 'nvarchar(30)') EstimateCPU,
+				n.value('(@StatementOptmLevel)[1]', 'VARCHAR(25)') AS OptimizationLevel ,
+                ISNULL(CAST(n.value('(@StatementSubTreeCost)[1]', 'VARCHAR(128)') as float),0) AS SubTreeCost ,
+                ecp.usecounts [UseCounts],
+                ecp.size_in_bytes [SizeInBytes]
+        FROM
+                sys.dm_exec_cached_plans AS ecp
+                CROSS APPLY sys.dm_exec_query_plan(ecp.plan_handle) AS eqp
+                CROSS APPLY sys.dm_exec_sql_text(ecp.plan_handle) AS q
+                CROSS APPLY query_plan.nodes ('/ShowPlanXML/BatchSequence/Batch/Statements/StmtSimple') AS qn ( n )
+				CROSS APPLY query_plan.nodes ('/ShowPlanXML/BatchSequence/Batch/Statements/StmtSimple/QueryPlan//RelOp[@PhysicalOp=""Table Scan""]/TableScan/Predicate/ScalarOperator') AS qt ( t )
+				CROSS APPLY query_plan.nodes ('/ShowPlanXML/BatchSequence/Batch/Statements/StmtSimple/QueryPlan//RelOp[@EstimateCPU = max(/ShowPlanXML/BatchSequence/Batch/Statements/StmtSimple/QueryPlan//RelOp/@EstimateCPU)]') AS qr ( r )
+		WHERE 
+			UseCounts > 10
+)
+insert @result
+SELECT TOP 50        
+		--QueryPlan,
+		ExpensivePredicate,			
+		EstimateCPU,				
+		EstimatedRows,
+		PhysicalOp,
+		LogicalOp,
+		EstimateIO,		
+        PlanHandle,
+        [Statement],
+        OptimizationLevel,
+        SubTreeCost,
+        UseCounts,        
+        SizeInBytes
+FROM
+        core
+WHERE SubTreeCost > 1
+order by EstimatedRows DESC
+
+SELECT 
+		ExpensivePredicate,			
+		max(EstimateCPU) as EstimateCPU,				
+		max(EstimatedRows) as EstimatedRows,
+		max(PhysicalOp) as PhysicalOp,
+		max(LogicalOp) as LogicalOp,
+		max(EstimateIO) as EstimateIO,		
+        max(PlanHandle) as PlanHandle,
+        max([Statement]) as [Statement],
+        max(OptimizationLevel) as OptimizationLevel,
+        max(SubTreeCost) as SubTreeCost,
+        max(UseCounts) as UseCounts,
+        round(max(SubTreeCost) * max(UseCounts),3) [GrossCost],
+        max(SizeInBytes) as SizeInBytes
+	FROM @result
+	group by ExpensivePredicate
+	order by EstimatedRows DESC
+";
+
+            DataTable dtresult = provider.ExecuteSelect(sql);
+            return dtresult;
+        }
+    }
+}
