@@ -2,21 +2,14 @@ using System;
 using System.Collections.Generic;
 using Cymevio.Database.Provider;
 using System.Data;
-using Cymevio.DGC.Utility;
 using Cymevio.Database.Monitoring.Charting;
 using System.Windows.Forms.DataVisualization.Charting;
 using Cymevio.Database.Monitoring;
 using System.Windows.Forms;
-using Cymevio.DGC.Win.Controls;
-using Cymevio.Common.Utility;
 using Cymevio.Database.Monitoring.Monitors.SQLServer;
-using Cymevio.Database.Monitoring.Monitors.Oracle;
-using Cymevio.Database.Monitoring.Monitors.MySQL;
 using Cymevio.Common.Framework;
 using Cymevio.Framework.Win;
 using Cymevio.Database.Logic.Win;
-using Cymevio.DGC.MacroCommand;
-using Cymevio.Database.Monitoring.Command;
 
 namespace Cymevio.Database.Monitor
 {

@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using Cymevio.Database.Provider;
 using Cymevio.Database.Monitor;
-using DevComponents.DotNetBar.SuperGrid;
 using System.Threading.Tasks;
 using System.Data;
 

@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using System.Data;
 using System.Drawing;
 using Cymevio.Database.Monitor;
-using Cymevio.Database.Data;
 using Cymevio.Database.Provider;
 using Cymevio.Database.Logic.Win;
 using AnimatorNS;

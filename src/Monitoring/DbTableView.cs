@@ -1,13 +1,11 @@
 using System;
 using System.Data;
 using System.Windows.Forms;
-using Cymevio.Database.Logic.Visualization;
 using System.ComponentModel;
 using System.Windows.Forms.DataVisualization.Charting;
 using DevComponents.DotNetBar.Controls;
 using DevComponents.DotNetBar;
 using System.Drawing;
-using Cymevio.Common.Utility;
 
 namespace Cymevio.Database.Monitoring
 {

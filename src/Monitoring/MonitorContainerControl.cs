@@ -130,7 +130,7 @@ namespace Cymevio.Database.Monitoring
         /// </summary>
         private eMetroTileColor GetColor(Cymevio.Framework.Data.ConnectionData cd)
         {
-            if (cd.ProviderType == ProviderType.SqlServer)
+            if (cd.ProviderType == ProviderType.SQLServer)
             {
                 return eMetroTileColor.Orange;
             }

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Cymevio.Database.Monitor;
 using DevComponents.DotNetBar;
-using Cymevio.DGC.Win.Controls;
 using Cymevio.Database.Provider;
 using Cymevio.Database.Monitoring.Monitors.SQLServer;
 using Cymevio.Framework.Win;
@@ -121,8 +120,11 @@ namespace Cymevio.Database.Monitoring
             if (!monItem.Connected)
             {
                 monItem.Connect();
-
-                
+                if (!monItem.Connected)
+                {
+                    ShowError(monItem.ConnectionFailedMsg);
+                    return;
+                }
             }
             if (baseVisualizer.monItem.UseParameter)
             {

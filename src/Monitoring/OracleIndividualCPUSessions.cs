@@ -1,4 +1,4 @@
-using Cymevio.Common.Utility;
+using Cymevio.Database.Monitor;
 using Cymevio.Database.Provider;
 using System.Data;
 using Cymevio.Database.Logic;

@@ -19,6 +19,21 @@ namespace Cymevio.Database.Monitoring
         {
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
+            string projectFile = GetProjectFile(args);
+            monFrame = new MonitorFrame();
+            monFrame.ProjectFile = projectFile;
+            Application.DoEvents();
+            Application.Run(monFrame);
+            Application.DoEvents();
+        
+        }
+
+        /// <summary>
+        /// The project named on the command line, else the last recent file when OpenLastProject
+        /// is set, else an empty string.
+        /// </summary>
+        internal static string GetProjectFile(string[] args)
+        {
             // Stays empty when there is no argument, so the recent-project fallback below can take
             // effect.
             string projectFile="";
@@ -40,12 +55,7 @@ namespace Cymevio.Database.Monitoring
                     projectFile = configManager.AppSettings.ProjectSettings.RecentFiles[recentFileCount - 1].FilePath;
                 }
             }
-            monFrame = new MonitorFrame();
-            monFrame.ProjectFile = projectFile;
-            Application.DoEvents();
-            Application.Run(monFrame);
-            Application.DoEvents();
-        
+            return projectFile;
         }
         /// <summary>
         /// A static initializer, so it is created before Main runs even though it is declared below

@@ -74,10 +74,11 @@ namespace Cymevio.Database.Main.Logic
         #region Methods
         private void AddEvents()
         {
-
+            CurrentProject.Connections.CollectionChanged += Connections_CollectionChanged;
         }
         private void Connections_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
+            CurrentProject.IsChanged = true;
             if (e.Action == NotifyCollectionChangedAction.Add)
             {
                 object addItem = e.NewItems[0];
@@ -89,7 +90,7 @@ namespace Cymevio.Database.Main.Logic
         }
         private void RemoveEvents()
         {
-
+            CurrentProject.Connections.CollectionChanged -= Connections_CollectionChanged;
         }
         public void CreateNewProject(String projectFile)
         {
@@ -176,6 +177,7 @@ namespace Cymevio.Database.Main.Logic
                         memoryStream.Seek(0, SeekOrigin.Begin);
                         ICompress compress = new IonicZip();
                         compress.SaveFile(CurrentProject.ProjectFullPath, "data", string.Empty, memoryStream);
+                        CurrentProject.IsChanged = false;
                     }
                 }
                 catch (Exception ex)

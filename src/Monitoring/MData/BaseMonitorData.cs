@@ -1,5 +1,4 @@
 using Cymevio.Database.Provider;
-using Cymevio.Database.Data;
 using Cymevio.Database.Logic.Win;
 using Cymevio.Database.Monitor;
 

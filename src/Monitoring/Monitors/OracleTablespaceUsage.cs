@@ -1,5 +1,5 @@
 using System;
-using Cymevio.Common.Utility;
+using Cymevio.Database.Monitor;
 using Cymevio.Database.Provider;
 using System.Data;
 using Cymevio.Database.Logic;

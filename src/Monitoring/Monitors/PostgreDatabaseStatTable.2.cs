@@ -6,7 +6,7 @@ using Cymevio.Database.Provider;
 
 namespace Cymevio.Database.Monitoring.Monitors
 {
-    public class PostgreDatabaseStatTable : MonitorItem
+    public partial class PostgreDatabaseStatTable : MonitorItem
     {
         private bool inUse = false;
         public PostgreDatabaseStatTable()

@@ -10,7 +10,7 @@ namespace Cymevio.Database.Monitoring.Monitors
     /// Live monitor showing pg_stat_all_tables as a table, one row per table, system catalogs
     /// included.
     /// </summary>
-    public class PostgreTableStatTable : MonitorItem
+    public partial class PostgreTableStatTable : MonitorItem
     {
         bool inUse;
 

@@ -7,8 +7,6 @@ using Cymevio.Database.Monitor;
 using Cymevio.Database.Provider;
 using System.Data;
 using System.Data.Common;
-using Cymevio.Common.Utility;
-using Cymevio.Database.Data;
 
 namespace Cymevio.Database.Monitoring.Monitors.SQLServer
 {

@@ -11,7 +11,7 @@ namespace Cymevio.Database.Monitoring.Monitors.SQLServer
         {
             Name = "Processes";
             Title = "Processes";
-            this.Items.Add(new ProcessesSQLServer());
+            this.Items.Add(new WhoIsActiveSQLServer());
         }
     }
 }
