@@ -1,0 +1,107 @@
+using System.Linq;
+using System.Windows.Forms;
+using Cymevio.Database.Monitor;
+using Cymevio.Database.Monitoring;
+using Cymevio.Database.Provider;
+using Cymevio.Framework.Data;
+using DevComponents.DotNetBar;
+using DevComponents.DotNetBar.Metro;
+using Xunit;
+
+namespace Monitoring.Tests
+{
+    /// <summary>
+    /// The monitoring panels in a window under Xvfb, started as a tile click starts them.
+    /// </summary>
+    public class PanelTests
+    {
+        static MonitorContainerControl Show(ConnectionData cd, MonitorDataContainer container)
+        {
+            Ui.Prepare();
+            MonitorContainerControl control = new MonitorContainerControl();
+            control.Init(cd, container);
+            Form form = new Form { Width = 1000, Height = 700 };
+            form.Controls.Add(control);
+            form.Show();
+            return control;
+        }
+
+        static MonitorPanelControl ClickTile(MonitorContainerControl control, int index)
+        {
+            Button tile = control.Controls.OfType<MetroTilePanel>().Single().Controls.OfType<Button>().ElementAt(index);
+            tile.PerformClick();
+            return control.Controls.OfType<PanelEx>().Single().Controls.OfType<MonitorPanelControl>().Single(p => p.TileItem.TitleText == tile.Text);
+        }
+
+        static PanelEx ItemPanel(MonitorItem item)
+        {
+            return ((Control)item.Item).Controls.OfType<PanelEx>().Single();
+        }
+
+        static MonitorDataContainer PostgreSQLContainer()
+        {
+            DatabaseMonitor monitor = new DatabaseMonitor();
+            monitor.InitMonitors();
+            return monitor.GetMonitorContainer(ProviderType.PostgreSQL);
+        }
+
+        [Fact]
+        public void ATileClickFillsTheGroupsChartsAndTables()
+        {
+            MonitorDataContainer container = PostgreSQLContainer();
+            MonitorContainerControl control = Show(Servers.PostgreSQL(), container);
+            Assert.Equal(container.Items.Count, control.Controls.OfType<MetroTilePanel>().Single().Controls.Count);
+
+            MonitorPanelControl panel = ClickTile(control, 0);
+            MonitorItem chartItem = container.Items[0].Items[0];
+            DataGridView grid = panel.Visualizers.OfType<DbTableView>().Single().Controls.OfType<DataGridView>().Single();
+            Ui.PumpUntil(() => chartItem.Series.Any(s => s.YValueMembers == "monitor" && s.Points.Count == 1) && grid.Rows.Count > 0);
+            container.Items[0].Items[0].Item.DoWork();
+            Ui.PumpUntil(() => chartItem.Series.Single(s => s.YValueMembers == "monitor").Points.Count == 2);
+
+            ClickTile(control, 1);
+            MonitorItem statistics = container.Items[1].Items[0];
+            ComboBox databases = ((Control)statistics.Item).Controls.OfType<Bar>().Single().Controls.OfType<ComboBox>().Single();
+            Assert.Contains("monitor", databases.Items.Cast<string>());
+            databases.SelectedItem = "monitor";
+            Assert.Equal("monitor", statistics.CurrentParameterValue);
+            statistics.Item.DoWork();
+            Ui.PumpUntil(() => statistics.Series.All(s => s.Points.Count > 0));
+            control.Stop();
+        }
+
+        [Fact]
+        public void AQueryErrorShowsInTheItemsPanelUntilAGoodResult()
+        {
+            DatabaseProvider setup = ProviderFactory.CreateProvider(ProviderType.PostgreSQL);
+            setup.Connect(Servers.PostgreSQL().ConnectionString);
+            setup.ExecuteSelect("drop table if exists monitor_probe");
+            MonitorItem item = new MonitorItem { Title = "Probe", Live = true, Visualize = MonitorItem.VisualizeStyle.Table, DataQuery = "select * from monitor_probe" };
+            MonitorGroup group = new MonitorGroup { Name = "Probe" };
+            group.Items.Add(item);
+            MonitorDataContainer container = new MonitorDataContainer();
+            container.Items.Add(group);
+
+            MonitorPanelControl panel = ClickTile(Show(Servers.PostgreSQL(), container), 0);
+            PanelEx itemPanel = ItemPanel(item);
+            Ui.PumpUntil(() => itemPanel.Text.Contains("monitor_probe"));
+            Assert.Empty(itemPanel.Controls);
+
+            setup.ExecuteSelect("create table monitor_probe (id int)");
+            item.Item.DoWork();
+            Ui.PumpUntil(() => itemPanel.Controls.Contains(panel.Visualizers.Single()));
+            setup.ExecuteSelect("drop table monitor_probe");
+            setup.Dispose();
+        }
+
+        [Fact]
+        public void AWrongPasswordShowsTheConnectionMessage()
+        {
+            MonitorDataContainer container = PostgreSQLContainer();
+            ClickTile(Show(Servers.PostgreSQL("wrong"), container), 0);
+            MonitorItem item = container.Items[0].Items[0];
+            Assert.NotEmpty(item.ConnectionFailedMsg);
+            Assert.Equal(item.ConnectionFailedMsg, ItemPanel(item).Text);
+        }
+    }
+}
