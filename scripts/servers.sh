@@ -13,8 +13,8 @@ su postgres -c "psql -qtAc \"SELECT 1 FROM pg_database WHERE datname='monitor'\"
   || su postgres -c "createdb -O monitor monitor"
 
 # MariaDB (port 3306)
-mysqladmin ping --silent 2>/dev/null || service mariadb start >/dev/null
-for i in $(seq 30); do mysqladmin ping --silent && break; sleep 1; done
+mysqladmin ping --silent >/dev/null 2>&1 || service mariadb start >/dev/null
+for i in $(seq 30); do mysqladmin ping --silent >/dev/null 2>&1 && break; sleep 1; done
 mysql -u root -e "CREATE USER IF NOT EXISTS 'monitor'@'127.0.0.1' IDENTIFIED BY 'monitor';
   CREATE USER IF NOT EXISTS 'monitor'@'localhost' IDENTIFIED BY 'monitor';
   GRANT ALL PRIVILEGES ON *.* TO 'monitor'@'127.0.0.1'; GRANT ALL PRIVILEGES ON *.* TO 'monitor'@'localhost';

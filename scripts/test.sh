@@ -1,0 +1,28 @@
+#!/bin/bash
+# Builds everything, starts the servers on 127.0.0.1 when they are not running (PostgreSQL,
+# MariaDB, Firebird and the MongoDB stand-in), runs the tests under Xvfb and prints
+# "N passed, N failed". Exits non-zero when a test fails.
+set -euo pipefail
+cd "$(dirname "$0")/.."
+export MONO_IOMAP=all
+
+dotnet build tests/Monitoring.Tests/Monitoring.Tests.csproj -v q -nologo
+dotnet build stubs/MongoServer/MongoServer.csproj -v q -nologo
+bash scripts/servers.sh
+if ! (exec 3<>/dev/tcp/127.0.0.1/27017) 2>/dev/null; then
+  nohup mono stubs/MongoServer/bin/Debug/net48/MongoServer.exe 27017 >/tmp/mongo-standin.log 2>&1 &
+  for i in $(seq 30); do (exec 3<>/dev/tcp/127.0.0.1/27017) 2>/dev/null && break; sleep 1; done
+fi
+
+packages=$(dotnet nuget locals global-packages --list | sed 's/^global-packages: *//')
+results=$(mktemp -d)/results.xml
+status=0
+xvfb-run -a -s "-screen 0 1280x800x24" mono "$packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe" \
+  tests/Monitoring.Tests/bin/Debug/net48/Monitoring.Tests.dll -xml "$results" || status=$?
+python3 - "$results" <<'PY'
+import sys, xml.etree.ElementTree as ET
+tests = ET.parse(sys.argv[1]).getroot().iter("test")
+results = [t.get("result") for t in tests]
+print(f"{results.count('Pass')} passed, {results.count('Fail')} failed")
+PY
+exit $status
