@@ -20,6 +20,7 @@ namespace Cymevio.Database.Monitoring
         public override void Init(DatabaseProvider provider, MonitorItem monItem)
         {
             base.Init(provider, monItem);
+            Dock = DockStyle.Fill;
             ChartArea area = new ChartArea();
             area.Area3DStyle.Enable3D = monItem.Enable3D;
             area.AxisX.Title = monItem.AxisXTitle;
@@ -36,8 +37,16 @@ namespace Cymevio.Database.Monitoring
             {
                 TableView = new DbTableView();
                 TableView.Dock = DockStyle.Bottom;
-                TableView.Height = Height / 2;
                 Controls.Add(TableView);
+            }
+        }
+
+        protected override void OnResize(EventArgs e)
+        {
+            base.OnResize(e);
+            if (TableView != null)
+            {
+                TableView.Height = Height / 2;
             }
         }
 
