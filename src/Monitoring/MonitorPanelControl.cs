@@ -36,6 +36,21 @@ namespace Cymevio.Database.Monitoring
             PerformLayout();
         }
 
+        /// <summary>
+        /// Closes the connections of the items.
+        /// </summary>
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                foreach (BaseVisualizer visualizer in Visualizers)
+                {
+                    visualizer.DisposeControl();
+                }
+            }
+            base.Dispose(disposing);
+        }
+
         protected override void OnLayout(LayoutEventArgs e)
         {
             int top = AutoScrollPosition.Y;

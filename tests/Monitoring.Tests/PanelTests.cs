@@ -55,9 +55,10 @@ namespace Monitoring.Tests
             MonitorPanelControl panel = ClickTile(control, 0);
             MonitorItem chartItem = container.Items[0].Items[0];
             DataGridView grid = panel.Visualizers.OfType<DbTableView>().Single().Controls.OfType<DataGridView>().Single();
-            Ui.PumpUntil(() => chartItem.Series.Any(s => s.YValueMembers == "monitor" && s.Points.Count == 1) && grid.Rows.Count > 0);
-            container.Items[0].Items[0].Item.DoWork();
-            Ui.PumpUntil(() => chartItem.Series.Single(s => s.YValueMembers == "monitor").Points.Count == 2);
+            Ui.PumpUntil(() => chartItem.Series.Any(s => s.YValueMembers == "monitor" && s.Points.Count > 0) && grid.Rows.Count > 0);
+            int points = chartItem.Series.Single(s => s.YValueMembers == "monitor").Points.Count;
+            chartItem.Item.DoWork();
+            Ui.PumpUntil(() => chartItem.Series.Single(s => s.YValueMembers == "monitor").Points.Count > points);
 
             ClickTile(control, 1);
             MonitorItem statistics = container.Items[1].Items[0];

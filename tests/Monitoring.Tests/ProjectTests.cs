@@ -5,6 +5,8 @@ using Cymevio.Database.Main.Logic;
 using Cymevio.Database.Monitoring;
 using Cymevio.Database.Provider;
 using Cymevio.Framework.Data;
+using DevComponents.DotNetBar.Metro;
+using System.Windows.Forms;
 using Ionic.Zip;
 using Xunit;
 
@@ -46,6 +48,30 @@ namespace Monitoring.Tests
                 ProjectManager.CurrentProject.Connections.Select(c => c.Name + ":" + c.ProviderType + ":" + c.ConnectionString));
             Assert.False(ProjectManager.CurrentProject.IsChanged);
             Assert.Empty(messages.Errors);
+        }
+
+        [Fact]
+        public void TheMainWindowListsTheConnectionsRemembersTheFileAndMonitorsTheChosenOne()
+        {
+            string file = Path.Combine(folder, "b.dmproj");
+            ProjectManager manager = new ProjectManager(null, messages);
+            manager.CreateNewProject(file);
+            ProjectManager.CurrentProject.Connections.Add(Servers.PostgreSQL());
+            manager.SaveProject();
+
+            Ui.Prepare();
+            MonitorFrame frame = new MonitorFrame { ProjectFile = file };
+            frame.Show();
+            ListBox connections = frame.Controls.OfType<ListBox>().Single();
+            Assert.Equal(new[] { "pg" }, connections.Items.Cast<ConnectionData>().Select(c => c.Name));
+            ConfigManager config = new ConfigManager();
+            config.ReadSetting();
+            Assert.Equal(file, config.AppSettings.ProjectSettings.RecentFiles.Last().FilePath);
+
+            connections.SelectedIndex = 0;
+            MonitorContainerControl monitors = frame.Controls.OfType<Panel>().Single().Controls.OfType<MonitorContainerControl>().Single();
+            Assert.Equal(4, monitors.Controls.OfType<MetroTilePanel>().Single().Controls.Count);
+            frame.Close();
         }
 
         [Fact]
