@@ -72,6 +72,22 @@ namespace Monitoring.Tests
         }
 
         [Fact]
+        public void TheChartAddsSeriesForNewColumnsAndKeepsTheLastPoints()
+        {
+            MonitorItem item = new MonitorItem { Live = true, NumberOfPointsInChart = 2, OmitFields = "_id" };
+            ChartHelper.AddSerie("a", item);
+            ChartControl chart = new ChartControl();
+            chart.Init(null, item);
+            for (int i = 1; i <= 3; i++)
+            {
+                chart.DoWorkCompleted(TableProvider.Table("_id,a,b", new object[] { 7, i, 10 * i }));
+            }
+            Assert.Equal(new[] { "a", "b" }, item.Series.Select(s => s.YValueMembers));
+            Assert.Equal(new[] { 2.0, 3.0 }, item.Series[0].Points.Select(p => p.YValues[0]));
+            Assert.Equal(new[] { 20.0, 30.0 }, item.Series[1].Points.Select(p => p.YValues[0]));
+        }
+
+        [Fact]
         public void AQueryErrorShowsInTheItemsPanelUntilAGoodResult()
         {
             DatabaseProvider setup = ProviderFactory.CreateProvider(ProviderType.PostgreSQL);
