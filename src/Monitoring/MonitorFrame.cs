@@ -126,7 +126,7 @@ namespace Cymevio.Database.Monitoring
             {
                 projectManager.SaveProject(file);
                 configManager.AddRecentFile(file);
-                ShowProject();
+                Text = "Database Monitor - " + file;
             }
         }
 
