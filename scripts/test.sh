@@ -9,6 +9,7 @@ export MONO_IOMAP=all
 dotnet build tests/Monitoring.Tests/Monitoring.Tests.csproj -v q -nologo
 dotnet build stubs/MongoServer/MongoServer.csproj -v q -nologo
 bash scripts/servers.sh
+trap 'kill ${xvfb:-} ${mongo:-} 2>/dev/null || true' EXIT
 if ! (exec 3<>/dev/tcp/127.0.0.1/27017) 2>/dev/null; then
   mono stubs/MongoServer/bin/Debug/net48/MongoServer.exe 27017 >/tmp/mongo-standin.log 2>&1 &
   mongo=$!
@@ -21,7 +22,6 @@ status=0
 display=$(for n in $(seq 90 120); do [ -e /tmp/.X$n-lock ] || { echo $n; break; }; done)
 Xvfb ":$display" -screen 0 1280x800x24 -nolisten tcp >/tmp/xvfb-tests.log 2>&1 &
 xvfb=$!
-trap 'kill $xvfb ${mongo:-} 2>/dev/null' EXIT
 for i in $(seq 50); do [ -S "/tmp/.X11-unix/X$display" ] && break; sleep 0.2; done
 DISPLAY=":$display" mono "$packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe" \
   tests/Monitoring.Tests/bin/Debug/net48/Monitoring.Tests.dll -xml "$results" || status=$?
