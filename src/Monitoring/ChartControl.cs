@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Globalization;
 using System.Linq;
 using System.Windows.Forms;
 using System.Windows.Forms.DataVisualization.Charting;
@@ -84,7 +85,8 @@ namespace Cymevio.Database.Monitoring
                 string[] omitFields = monItem.OmitFields.Split(',');
                 foreach (DataColumn column in result.Columns)
                 {
-                    if (!omitFields.Contains(column.ColumnName) && !monItem.Series.Any(s => s.YValueMembers == column.ColumnName))
+                    object value = result.Rows[0][column];
+                    if (!omitFields.Contains(column.ColumnName) && !monItem.Series.Any(s => s.YValueMembers == column.ColumnName) && (value == DBNull.Value || IsNumber(value)))
                     {
                         ChartHelper.AddSerie(column.ColumnName, monItem);
                         AddSeries(monItem.Series.Last());
@@ -94,7 +96,7 @@ namespace Cymevio.Database.Monitoring
             DateTime now = DateTime.Now;
             foreach (Series series in monItem.Series)
             {
-                if (!result.Columns.Contains(series.YValueMembers) || result.Rows[0][series.YValueMembers] == DBNull.Value)
+                if (!result.Columns.Contains(series.YValueMembers) || !IsNumber(result.Rows[0][series.YValueMembers]))
                 {
                     continue;
                 }
@@ -104,6 +106,15 @@ namespace Cymevio.Database.Monitoring
                     series.Points.RemoveAt(0);
                 }
             }
+        }
+
+        /// <summary>
+        /// A text such as a client address is not a number: its column gets no series and no point.
+        /// </summary>
+        static bool IsNumber(object value)
+        {
+            double number;
+            return double.TryParse(Convert.ToString(value), NumberStyles.Float, CultureInfo.CurrentCulture, out number);
         }
 
         public override void DoWorkCompleted(Exception exp)

@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using System.Windows.Forms;
 using Cymevio.Database.Monitor;
@@ -11,16 +12,23 @@ using Xunit;
 namespace Monitoring.Tests
 {
     /// <summary>
-    /// The monitoring panels in a window under Xvfb, started as a tile click starts them.
+    /// The monitoring panels in a window under Xvfb, started as a tile click starts them. Each test
+    /// closes its window, which stops its timers and connections.
     /// </summary>
-    public class PanelTests
+    public class PanelTests : IDisposable
     {
-        static MonitorContainerControl Show(ConnectionData cd, MonitorDataContainer container)
+        readonly Form form = new Form { Width = 1000, Height = 700 };
+
+        public void Dispose()
+        {
+            form.Dispose();
+        }
+
+        MonitorContainerControl Show(ConnectionData cd, MonitorDataContainer container)
         {
             Ui.Prepare();
             MonitorContainerControl control = new MonitorContainerControl();
             control.Init(cd, container);
-            Form form = new Form { Width = 1000, Height = 700 };
             form.Controls.Add(control);
             form.Show();
             return control;
@@ -38,17 +46,17 @@ namespace Monitoring.Tests
             return ((Control)item.Item).Controls.OfType<PanelEx>().Single();
         }
 
-        static MonitorDataContainer PostgreSQLContainer()
+        static MonitorDataContainer Container(ProviderType engine)
         {
             DatabaseMonitor monitor = new DatabaseMonitor();
             monitor.InitMonitors();
-            return monitor.GetMonitorContainer(ProviderType.PostgreSQL);
+            return monitor.GetMonitorContainer(engine);
         }
 
         [Fact]
         public void ATileClickFillsTheGroupsChartsAndTables()
         {
-            MonitorDataContainer container = PostgreSQLContainer();
+            MonitorDataContainer container = Container(ProviderType.PostgreSQL);
             MonitorContainerControl control = Show(Servers.PostgreSQL(), container);
             Assert.Equal(container.Items.Count, control.Controls.OfType<MetroTilePanel>().Single().Controls.Count);
 
@@ -68,7 +76,30 @@ namespace Monitoring.Tests
             Assert.Equal("monitor", statistics.CurrentParameterValue);
             statistics.Item.DoWork();
             Ui.PumpUntil(() => statistics.Series.All(s => s.Points.Count > 0));
-            control.Stop();
+        }
+
+        [Fact]
+        public void TheSQLServerSessionsChartLeavesOutTextColumnsAndGoesOnRefreshing()
+        {
+            MonitorDataContainer container = Container(ProviderType.SQLServer);
+            int connections = 3;
+            TableProvider provider = new TableProvider(ProviderType.SQLServer, q => q.Contains("client_net_address")
+                ? TableProvider.Table("IP,Host,Connections,Program", new object[] { "10.0.0.5", "app01", connections++, "sales" })
+                : TableProvider.Table("dbname"));
+            foreach (MonitorItem item in container.Items.SelectMany(g => g.Items))
+            {
+                item.Provider = provider;
+                item.Connected = true;
+            }
+            ConnectionData cd = new ConnectionData { Name = "sql", ProviderType = ProviderType.SQLServer, ConnectionString = "Server=127.0.0.1" };
+            ClickTile(Show(cd, container), container.Items.FindIndex(g => g.Title == "Sessions"));
+
+            MonitorItem sessions = container.Items.Single(g => g.Title == "Sessions").Items[1];
+            Ui.PumpUntil(() => sessions.Series.Any(s => s.Points.Count == 1), 10);
+            sessions.Item.DoWork();
+            Ui.PumpUntil(() => sessions.Series.Single().Points.Count == 2, 10);
+            Assert.Equal("Connections", sessions.Series.Single().YValueMembers);
+            Assert.Equal(new[] { 3.0, 4.0 }, sessions.Series.Single().Points.Select(p => p.YValues[0]));
         }
 
         [Fact]
@@ -114,7 +145,7 @@ namespace Monitoring.Tests
         [Fact]
         public void AWrongPasswordShowsTheConnectionMessage()
         {
-            MonitorDataContainer container = PostgreSQLContainer();
+            MonitorDataContainer container = Container(ProviderType.PostgreSQL);
             ClickTile(Show(Servers.PostgreSQL("wrong"), container), 0);
             MonitorItem item = container.Items[0].Items[0];
             Assert.NotEmpty(item.ConnectionFailedMsg);
