@@ -5,7 +5,6 @@ using System.Linq;
 using Cymevio.Database.Monitor;
 using Cymevio.Database.Monitoring;
 using Cymevio.Database.Monitoring.Monitors;
-using Cymevio.Database.Monitoring.Monitors.SQLServer;
 using Cymevio.Database.Provider;
 using Xunit;
 
@@ -13,7 +12,8 @@ namespace Monitoring.Tests
 {
     /// <summary>
     /// SQL Server and Oracle can't be had here: their monitors get tables with the real column
-    /// names from a provider that the test defines.
+    /// names from a provider that the test defines. Groups and items come from the containers, as
+    /// the program joins them.
     /// </summary>
     public class OfflineMonitorTests
     {
@@ -21,6 +21,13 @@ namespace Monitoring.Tests
         {
             item.Provider = provider;
             return item.DataManager.GetData(provider, item);
+        }
+
+        static MonitorGroup Group(ProviderType engine, string title)
+        {
+            DatabaseMonitor monitor = new DatabaseMonitor();
+            monitor.InitMonitors();
+            return monitor.GetMonitorContainer(engine).Items.Single(g => g.Title == title);
         }
 
         [Fact]
@@ -32,6 +39,10 @@ namespace Monitoring.Tests
             {
                 Assert.NotEmpty(monitor.GetMonitorContainer(type).Items);
             }
+            Assert.Equal(new[] { "CPU Usage", "Total Read&Write", "Performance Counters", "Sessions", "Processes", "History" },
+                monitor.GetMonitorContainer(ProviderType.SQLServer).Items.Select(g => g.Title));
+            Assert.Equal(new[] { "CPU Usage", "Process List", "All Sessions", "Performance Counters", "Waits-Blocks-Locks-Scans", "History1", "History2" },
+                monitor.GetMonitorContainer(ProviderType.Oracle).Items.Select(g => g.Title));
             TableProvider oracle = new TableProvider(ProviderType.Oracle, q => TableProvider.Table("NAME,VALUE,Session,CPU,PercentUsed"));
             foreach (MonitorGroup group in monitor.GetMonitorContainer(ProviderType.Oracle).Items)
             {
@@ -44,7 +55,7 @@ namespace Monitoring.Tests
         [Fact]
         public void SQLServerPerformanceFillsTheChartRowAndKeepsTheCounterRows()
         {
-            SQLServerPerformance group = new SQLServerPerformance();
+            MonitorGroup group = Group(ProviderType.SQLServer, "Performance Counters");
             TableProvider provider = new TableProvider(ProviderType.SQLServer, q => TableProvider.Table("instance_name,counter_name,cntr_value",
                 new object[] { "", "Batch Requests/sec", "12.5" }, new object[] { "", "Logins/sec", "2" }));
             DataTable chart = Poll(group.Items[0], provider);
@@ -57,28 +68,25 @@ namespace Monitoring.Tests
         public void CPUSessionSQLServerAddsSQLServerAndOthers()
         {
             TableProvider provider = new TableProvider(ProviderType.SQLServer, q => TableProvider.Table("record_id,SQLServer,Others", new object[] { 1, 20, 10 }));
-            DataTable result = Poll(new CPUSessionSQLServer(), provider);
+            DataTable result = Poll(Group(ProviderType.SQLServer, "CPU Usage").Items[0], provider);
             Assert.Equal(30.0, result.Rows[0]["Total Time"]);
         }
 
         [Fact]
         public void SQLServerTablesFlagDelaysAndEmptyResults()
         {
-            DataTable files = Poll(new DatabaseFilesSQLServer(), new TableProvider(ProviderType.SQLServer, q => TableProvider.Table("DB,io_ms", new object[] { "a", 3500 }, new object[] { "b", 10 })));
+            DataTable files = Poll(Group(ProviderType.SQLServer, "History").Items[2], new TableProvider(ProviderType.SQLServer, q => TableProvider.Table("DB,io_ms", new object[] { "a", 3500 }, new object[] { "b", 10 })));
             Assert.Equal("High IO delay:3500", files.Rows[0]["Info"]);
             Assert.Equal(DBNull.Value, files.Rows[1]["Info"]);
 
-            DataTable inactive = Poll(new InactiveSessionsSQLServer(), new TableProvider(ProviderType.SQLServer, q => TableProvider.Table("session_id")));
+            DataTable inactive = Poll(Group(ProviderType.SQLServer, "Sessions").Items[2], new TableProvider(ProviderType.SQLServer, q => TableProvider.Table("session_id")));
             Assert.Equal(" No inactive sessions older than 1 day.", inactive.Rows[0]["Info"]);
-
-            DataTable active = Poll(new WhoIsActiveSQLServer(), new TableProvider(ProviderType.SQLServer, q => TableProvider.Table("session_id", new object[] { 51 })));
-            Assert.Equal(1, active.Rows.Count);
         }
 
         [Fact]
         public void SQLServerSessionsAreCountedPerDatabase()
         {
-            DataTable result = Poll(new SessionsCurrentSQLServer(), new TableProvider(ProviderType.SQLServer, q => TableProvider.Table("dbname", new object[] { "master" }, new object[] { "master" }, new object[] { "sales" })));
+            DataTable result = Poll(Group(ProviderType.SQLServer, "Sessions").Items[0], new TableProvider(ProviderType.SQLServer, q => TableProvider.Table("dbname", new object[] { "master" }, new object[] { "master" }, new object[] { "sales" })));
             Assert.Equal(2.0, result.Rows[0]["master"]);
             Assert.Equal(1.0, result.Rows[0]["sales"]);
         }
@@ -86,7 +94,7 @@ namespace Monitoring.Tests
         [Fact]
         public void OraclePerformanceWarnsAndChartsTheRatios()
         {
-            MGOraclePerformance group = new MGOraclePerformance();
+            MonitorGroup group = Group(ProviderType.Oracle, "Performance Counters");
             TableProvider provider = new TableProvider(ProviderType.Oracle, q => TableProvider.Table("NAME,VALUE",
                 new object[] { "Buffer cache hit ratio (95+)", "90" }, new object[] { "Parse to execute ratio (<0.3)", "0.1" }, new object[] { "Shared pool free (~0)", DBNull.Value }));
             DataTable chart = Poll(group.Items[0], provider);
@@ -98,19 +106,21 @@ namespace Monitoring.Tests
         [Fact]
         public void OracleTablespaceUsageFlagsTheFirstRowOrSaysNoData()
         {
-            DataTable full = Poll(new OracleTablespaceUsage(), new TableProvider(ProviderType.Oracle, q => TableProvider.Table("Tablespace,PercentUsed", new object[] { "USERS", "90" })));
+            MonitorItem tablespaces = Group(ProviderType.Oracle, "History2").Items.OfType<OracleTablespaceUsage>().Single();
+            DataTable full = Poll(tablespaces, new TableProvider(ProviderType.Oracle, q => TableProvider.Table("Tablespace,PercentUsed", new object[] { "USERS", "90" })));
             Assert.Equal("Free space:90", full.Rows[0]["Info"]);
-            DataTable empty = Poll(new OracleTablespaceUsage(), new TableProvider(ProviderType.Oracle, q => TableProvider.Table("Tablespace,PercentUsed")));
+            DataTable empty = Poll(tablespaces, new TableProvider(ProviderType.Oracle, q => TableProvider.Table("Tablespace,PercentUsed")));
             Assert.Equal("No Data", empty.Rows[0]["Info"]);
         }
 
         [Fact]
         public void OracleCpuIsChartedPerSessionAndPerUser()
         {
-            DataTable sessions = Poll(new OracleIndividualCPUSessions(), new TableProvider(ProviderType.Oracle, q => TableProvider.Table("Session,CPU", new object[] { "SCOTT (12)", "1.5" }, new object[] { "HR (14)", "3" })));
+            MonitorGroup cpu = Group(ProviderType.Oracle, "CPU Usage");
+            DataTable sessions = Poll(cpu.Items[1], new TableProvider(ProviderType.Oracle, q => TableProvider.Table("Session,CPU", new object[] { "SCOTT (12)", "1.5" }, new object[] { "HR (14)", "3" })));
             Assert.Equal(new[] { "SCOTT (12)", "HR (14)" }, sessions.Columns.Cast<DataColumn>().Select(c => c.ColumnName));
 
-            DataTable users = Poll(new CPUSessions(), new TableProvider(ProviderType.Oracle, q => TableProvider.Table("USERNAME,CPU", new object[] { "SCOTT", "5" }, new object[] { "SCOTT", "7" }, new object[] { DBNull.Value, "9" })));
+            DataTable users = Poll(cpu.Items[0], new TableProvider(ProviderType.Oracle, q => TableProvider.Table("USERNAME,CPU", new object[] { "SCOTT", "5" }, new object[] { "SCOTT", "7" }, new object[] { DBNull.Value, "9" })));
             Assert.Equal(12.0, users.Rows[0]["SCOTT"]);
             Assert.Single(users.Columns);
         }

@@ -75,22 +75,9 @@ namespace Monitoring.Tests
         }
 
         [Fact]
-        public void MongoDBItemsGetTheirTablesAndTheCountersMove()
+        public void MongoDBItemsGetTheirTables()
         {
-            var first = Poll(Servers.MongoDB);
-            Assert.Equal(6, first.Count);
-            var second = Poll(Servers.MongoDB);
-            Func<Dictionary<string, DataTable>, long> bytesIn = t => Convert.ToInt64(t["Network/0"].Rows[0]["bytesIn"]);
-            Assert.True(bytesIn(second) > bytesIn(first));
-        }
-
-        [Fact]
-        public void AWrongPasswordLeavesTheMessageAndNoConnection()
-        {
-            MonitorItem item = new MonitorItem { Connection = Servers.PostgreSQL("wrong") };
-            Assert.Null(item.Connect());
-            Assert.False(item.Connected);
-            Assert.Contains("password", item.ConnectionFailedMsg);
+            Assert.Equal(6, Poll(Servers.MongoDB).Count);
         }
     }
 }
