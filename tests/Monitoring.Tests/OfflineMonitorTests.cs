@@ -25,9 +25,7 @@ namespace Monitoring.Tests
 
         static MonitorGroup Group(ProviderType engine, string title)
         {
-            DatabaseMonitor monitor = new DatabaseMonitor();
-            monitor.InitMonitors();
-            return monitor.GetMonitorContainer(engine).Items.Single(g => g.Title == title);
+            return Containers.For(engine).Items.Single(g => g.Title == title);
         }
 
         [Fact]

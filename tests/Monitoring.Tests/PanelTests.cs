@@ -46,17 +46,10 @@ namespace Monitoring.Tests
             return ((Control)item.Item).Controls.OfType<PanelEx>().Single();
         }
 
-        static MonitorDataContainer Container(ProviderType engine)
-        {
-            DatabaseMonitor monitor = new DatabaseMonitor();
-            monitor.InitMonitors();
-            return monitor.GetMonitorContainer(engine);
-        }
-
         [Fact]
         public void ATileClickFillsTheGroupsChartsAndTables()
         {
-            MonitorDataContainer container = Container(ProviderType.PostgreSQL);
+            MonitorDataContainer container = Containers.For(ProviderType.PostgreSQL);
             MonitorContainerControl control = Show(Servers.PostgreSQL(), container);
             Assert.Equal(container.Items.Count, control.Controls.OfType<MetroTilePanel>().Single().Controls.Count);
 
@@ -81,7 +74,7 @@ namespace Monitoring.Tests
         [Fact]
         public void TheSQLServerSessionsChartLeavesOutTextColumnsAndGoesOnRefreshing()
         {
-            MonitorDataContainer container = Container(ProviderType.SQLServer);
+            MonitorDataContainer container = Containers.For(ProviderType.SQLServer);
             int connections = 3;
             TableProvider provider = new TableProvider(ProviderType.SQLServer, q => q.Contains("client_net_address")
                 ? TableProvider.Table("IP,Host,Connections,Program", new object[] { "10.0.0.5", "app01", connections++, "sales" })
@@ -92,9 +85,10 @@ namespace Monitoring.Tests
                 item.Connected = true;
             }
             ConnectionData cd = new ConnectionData { Name = "sql", ProviderType = ProviderType.SQLServer, ConnectionString = "Server=127.0.0.1" };
-            ClickTile(Show(cd, container), container.Items.FindIndex(g => g.Title == "Sessions"));
+            int group = container.Items.FindIndex(g => g.Title == "Sessions");
+            ClickTile(Show(cd, container), group);
 
-            MonitorItem sessions = container.Items.Single(g => g.Title == "Sessions").Items[1];
+            MonitorItem sessions = container.Items[group].Items[1];
             Ui.PumpUntil(() => sessions.Series.Any(s => s.Points.Count == 1), 10);
             sessions.Item.DoWork();
             Ui.PumpUntil(() => sessions.Series.Single().Points.Count == 2, 10);
@@ -145,7 +139,7 @@ namespace Monitoring.Tests
         [Fact]
         public void AWrongPasswordShowsTheConnectionMessage()
         {
-            MonitorDataContainer container = Container(ProviderType.PostgreSQL);
+            MonitorDataContainer container = Containers.For(ProviderType.PostgreSQL);
             ClickTile(Show(Servers.PostgreSQL("wrong"), container), 0);
             MonitorItem item = container.Items[0].Items[0];
             Assert.NotEmpty(item.ConnectionFailedMsg);

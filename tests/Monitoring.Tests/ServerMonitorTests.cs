@@ -16,9 +16,7 @@ namespace Monitoring.Tests
     {
         static Dictionary<string, DataTable> Poll(ConnectionData cd, string parameter = null)
         {
-            DatabaseMonitor monitor = new DatabaseMonitor();
-            monitor.InitMonitors();
-            MonitorDataContainer container = monitor.GetMonitorContainer(cd.ProviderType);
+            MonitorDataContainer container = Containers.For(cd.ProviderType);
             Assert.Equal(cd.ProviderType, container.DbEngine);
             Dictionary<string, DataTable> tables = new Dictionary<string, DataTable>();
             foreach (MonitorGroup group in container.Items)

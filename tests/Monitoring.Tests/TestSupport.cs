@@ -5,6 +5,7 @@ using System.Data.Common;
 using System.Diagnostics;
 using System.Threading;
 using System.Windows.Forms;
+using Cymevio.Database.Monitor;
 using Cymevio.Database.Provider;
 using Cymevio.Database.Provider.Data;
 using Cymevio.Framework.Data;
@@ -24,6 +25,17 @@ namespace Monitoring.Tests
         public static readonly ConnectionData MySql = new ConnectionData { Name = "my", ProviderType = ProviderType.MySql, ConnectionString = "Server=127.0.0.1;Port=3306;User ID=monitor;Password=monitor;Database=monitor" };
         public static readonly ConnectionData FireBird = new ConnectionData { Name = "fb", ProviderType = ProviderType.FireBird, ConnectionString = "DataSource=127.0.0.1;Port=3050;Database=/var/lib/firebird/3.0/data/monitor.fdb;User=MONITOR;Password=monitor;Charset=UTF8" };
         public static readonly ConnectionData MongoDB = new ConnectionData { Name = "mongo", ProviderType = ProviderType.MongoDB, ConnectionString = "mongodb://127.0.0.1:27017/admin?serverSelectionTimeoutMS=5000" };
+    }
+
+    static class Containers
+    {
+        /// <summary>The engine's container, built as the program builds it.</summary>
+        public static MonitorDataContainer For(ProviderType engine)
+        {
+            DatabaseMonitor monitor = new DatabaseMonitor();
+            monitor.InitMonitors();
+            return monitor.GetMonitorContainer(engine);
+        }
     }
 
     /// <summary>Answers every query with a table that the test gives, and records the queries.</summary>
