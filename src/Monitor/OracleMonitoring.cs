@@ -30,9 +30,10 @@ namespace  Cymevio.Database.Monitor
             mg.Title = "Process List";
             mg.Name = "Process List";
 
-            // The (+) outer join keeps sessions with no current SQL, leaving sql_text null; only
-            // USER sessions are listed, not background ones.
-            string query = @"SELECT sess.process, sess.status, sess.username, sess.schemaname as schemaname, sql.sql_text FROM v$session sess, v$sql sql  WHERE sql.sql_id(+) = sess.sql_id  AND sess.type = 'USER' ";
+            // The (+) outer join keeps sessions with no current SQL, leaving sql_text null; the
+            // child cursor number keeps it to one row per session. Only USER sessions are listed,
+            // not background ones.
+            string query = @"SELECT sess.process, sess.status, sess.username, sess.schemaname as schemaname, sql.sql_text FROM v$session sess, v$sql sql  WHERE sql.sql_id(+) = sess.sql_id AND sql.child_number(+) = sess.sql_child_number AND sess.type = 'USER' ";
 
             MonitorItem mi = new MonitorItem();
             mi.Title = "Process List";

@@ -28,11 +28,11 @@ declare @result table
 (
 		--QueryPlan xml,
 		ExpensivePredicate nvarchar(max),			
-		EstimateCPU nvarchar(30),				
+		EstimateCPU float,				
 		EstimatedRows float,
 		PhysicalOp nvarchar(30),
 		LogicalOp nvarchar(30),
-		EstimateIO nvarchar(30),		
+		EstimateIO float,		
         PlanHandle varbinary(100),
         [Statement] nvarchar(max),
         OptimizationLevel nvarchar(30),

@@ -6,8 +6,9 @@ using Cymevio.Database.Provider;
 namespace Cymevio.Database.Monitoring.Monitors.SQLServer
 {
     /// <summary>
-    /// Lists cached plans reused more than 10 times whose plan has a Table Scan with a predicate
-    /// and a statement subtree cost above 1. The result has one row per predicate text.
+    /// Lists cached stored procedure plans reused more than 10 times whose plan has a Table Scan
+    /// with a predicate and a statement subtree cost above 1. The result has one row per predicate
+    /// text.
     /// </summary>
     public class ExpensiveStoredProcSQLServer : MonitorItem
     {
@@ -33,11 +34,11 @@ declare @result table
 (
 		--QueryPlan xml,
 		ExpensivePredicate nvarchar(max),			
-		EstimateCPU nvarchar(30),				
+		EstimateCPU float,				
 		EstimatedRows float,
 		PhysicalOp nvarchar(30),
 		LogicalOp nvarchar(30),
-		EstimateIO nvarchar(30),		
+		EstimateIO float,		
         PlanHandle varbinary(100),
         [Statement] nvarchar(max),
         OptimizationLevel nvarchar(30),
@@ -70,7 +71,7 @@ core AS (
 				CROSS APPLY query_plan.nodes ('/ShowPlanXML/BatchSequence/Batch/Statements/StmtSimple/QueryPlan//RelOp[@PhysicalOp=""Table Scan""]/TableScan/Predicate/ScalarOperator') AS qt ( t )
 				CROSS APPLY query_plan.nodes ('/ShowPlanXML/BatchSequence/Batch/Statements/StmtSimple/QueryPlan//RelOp[@EstimateCPU = max(/ShowPlanXML/BatchSequence/Batch/Statements/StmtSimple/QueryPlan//RelOp/@EstimateCPU)]') AS qr ( r )
 		WHERE 
-			UseCounts > 10
+			UseCounts > 10 AND ecp.objtype = 'Proc'
 )
 insert @result
 SELECT TOP 50        

@@ -44,7 +44,7 @@ FROM sys.dm_exec_sessions des
  INNER JOIN sys.dm_tran_session_transactions dtst 
  ON des.session_id = dtst.session_id 
 WHERE des.is_user_process = 1 
- AND DATEDIFF(dd, des.last_request_end_time, GETDATE()) > @days_old 
+ AND des.last_request_end_time < DATEADD(dd, -@days_old, GETDATE()) 
  AND des.status != 'Running' 
 ORDER BY des.last_request_end_time
 ";
