@@ -80,10 +80,12 @@ namespace Cymevio.Database.Monitoring
                 // Rows are cleared so each poll adds fresh rows instead of piling them up.
                 ResultTable.Clear();
                 OriginalResultTable = provider.ExecuteSelect(query);
-                // One ResultTable row is added per item, so with two items each poll yields two
-                // rows; only the chart item has series to fill.
+                // One ResultTable row is added per item with series, so each poll yields the one
+                // row of the chart item.
                 foreach (MonitorItem item in Items)
                 {
+                    if (item.Series.Count == 0)
+                        continue;
                     var row = ResultTable.NewRow();
                     ResultTable.Rows.Add(row);
                     foreach (var serie in item.Series)

@@ -57,6 +57,7 @@ namespace Monitoring.Tests
             TableProvider provider = new TableProvider(ProviderType.SQLServer, q => TableProvider.Table("instance_name,counter_name,cntr_value",
                 new object[] { "", "Batch Requests/sec", "12.5" }, new object[] { "", "Logins/sec", "2" }));
             DataTable chart = Poll(group.Items[0], provider);
+            Assert.Single(chart.Rows);
             Assert.Equal(12.5, chart.Rows[0]["Batch Requests/sec"]);
             Assert.Equal(DBNull.Value, chart.Rows[0]["Full Scans/sec"]);
             Assert.Equal(2, Poll(group.Items[1], provider).Rows.Count);
@@ -96,6 +97,7 @@ namespace Monitoring.Tests
             TableProvider provider = new TableProvider(ProviderType.Oracle, q => TableProvider.Table("NAME,VALUE",
                 new object[] { "Buffer cache hit ratio (95+)", "90" }, new object[] { "Parse to execute ratio (<0.3)", "0.1" }, new object[] { "Shared pool free (~0)", DBNull.Value }));
             DataTable chart = Poll(group.Items[0], provider);
+            Assert.Single(chart.Rows);
             Assert.Equal(90.0, chart.Rows[0]["Buffer cache hit ratio (95+)"]);
             DataTable table = Poll(group.Items[1], provider);
             Assert.Equal(new object[] { "Low", "", DBNull.Value }, table.Rows.Cast<DataRow>().Select(r => r["Warning"]));

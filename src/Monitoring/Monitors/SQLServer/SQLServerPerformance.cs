@@ -190,8 +190,10 @@ ORDER BY dopc.instance_name, dopc.counter_name --, dopc.object_name
                     DataRow row;
                     foreach (MonitorItem item in Items)
                     {                        
-                        // Adds one row per item. Only items that have series fill it, so the table
-                        // item's row stays empty.
+                        // Adds one row per item that has series to fill it, so the table item
+                        // adds none.
+                        if (item.Series.Count == 0)
+                            continue;
                         row = ResultTable.NewRow();
                         ResultTable.Rows.Add(row);
                         //adds only to the series on the charts
