@@ -278,6 +278,8 @@ namespace Cymevio.Database.Monitor
         string _ParameterName = string.Empty;
         string _ParameterQuery = string.Empty;
         bool _UseParameter = false ;
+        DataTable lastReading;
+        string lastReadingParameter;
         /// <summary>
         /// Filled by Connect when a connection attempt throws.
         /// </summary>
@@ -528,9 +530,30 @@ namespace Cymevio.Database.Monitor
             List<string> parameters = new List<string>();
             return parameters;
         }
+        /// <summary>
+        /// Turns the counters of the first row into the change since the last reading for the same
+        /// parameter value, leaving the server's statistics as they are; the first reading and the
+        /// columns named in gauges keep their values.
+        /// </summary>
+        protected DataTable SubtractLastReading(DataTable table, params string[] gauges)
+        {
+            DataTable reading = table.Copy();
+            if (lastReading != null && lastReadingParameter == CurrentParameterValue && table.Rows.Count > 0 && lastReading.Rows.Count > 0)
+            {
+                foreach (DataColumn column in table.Columns)
+                {
+                    object now = table.Rows[0][column], last = lastReading.Rows[0][column.ColumnName];
+                    if (Array.IndexOf(gauges, column.ColumnName) < 0 && now != DBNull.Value && last != DBNull.Value)
+                        table.Rows[0][column] = Convert.ToInt64(now) - Convert.ToInt64(last);
+                }
+            }
+            lastReading = reading;
+            lastReadingParameter = CurrentParameterValue;
+            return table;
+        }
         public void AddColumn(DataTable table, string column, Type ttt)
         {
-            table.Columns.Add("Info", ttt).SetOrdinal(0);
+            table.Columns.Add(column, ttt).SetOrdinal(0);
         }
         /// <summary>
         /// Returns the existing provider without reconnecting once one is assigned. On failure it

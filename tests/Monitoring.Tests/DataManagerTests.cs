@@ -43,6 +43,9 @@ namespace Monitoring.Tests
 
             result = Run(new MonitorItem { Function = "RemoveColumnHeader", ColumnHeaderToRemove = "MON$" }, TableProvider.Table("MON$STATE,MON$USER"));
             Assert.Equal(new[] { "STATE", "USER" }, result.Columns.Cast<DataColumn>().Select(c => c.ColumnName));
+
+            new MonitorItem().AddColumn(result, "Warning", typeof(string));
+            Assert.Equal(new[] { "Warning", "STATE", "USER" }, result.Columns.Cast<DataColumn>().Select(c => c.ColumnName));
         }
 
         [Fact]

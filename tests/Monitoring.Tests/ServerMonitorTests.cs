@@ -53,6 +53,31 @@ namespace Monitoring.Tests
         }
 
         [Fact]
+        public void PostgreSQLChartsShowTheChangeSinceTheLastPollAndResetNoCounters()
+        {
+            MonitorDataContainer container = Containers.For(ProviderType.PostgreSQL);
+            MonitorItem databases = container.Items.Single(g => g.Title == "Database Statistics").Items[0];
+            databases.Connection = Servers.PostgreSQL();
+            DatabaseProvider provider = databases.Connect();
+            string resetTime = "select stats_reset from pg_stat_database where datname = 'monitor'";
+            object reset = provider.ExecuteSelect(resetTime).Rows[0][0];
+
+            databases.CurrentParameterValue = "";
+            Assert.Empty(databases.DataManager.GetData(provider, databases).Rows);
+            databases.CurrentParameterValue = "postgres";
+            long total = (long)databases.DataManager.GetData(provider, databases).Rows[0]["TX_Commit"];
+            Assert.True((long)databases.DataManager.GetData(provider, databases).Rows[0]["TX_Commit"] < total);
+
+            foreach (MonitorItem table in container.Items.Where(g => g.Title.StartsWith("Table")).Select(g => g.Items[0]))
+            {
+                table.CurrentParameterValue = "pg_class";
+                Assert.Single(table.DataManager.GetData(provider, table).Rows);
+            }
+            Assert.Equal(reset, provider.ExecuteSelect(resetTime).Rows[0][0]);
+            provider.Dispose();
+        }
+
+        [Fact]
         public void MySqlItemsGetTheirTables()
         {
             var tables = Poll(Servers.MySql);

@@ -76,10 +76,14 @@ blks_hit as Buffer
 from pg_stat_database where datname='" + ("" + CurrentParameterValue).Replace("'", "''") + @"'";
             inUse = true;
 
-            ResultTable = provider.ExecuteSelect(query);
+            // The counters of the chosen database show the change since the last poll; Connections
+            // is a count, not a counter.
+            ResultTable = SubtractLastReading(provider.ExecuteSelect(query), "Connections");
             
-            // Assumes the query returned a row and both columns come back as long; with no
-            // matching database, Rows[0] throws.
+            // Assumes both columns come back as long; with no matching database the empty table is
+            // returned as it is.
+            if (ResultTable.Rows.Count == 0)
+                return ResultTable;
             var blks_hit = (long)ResultTable.Rows[0]["blks_hit"];
             var blks_read = (long)ResultTable.Rows[0]["blks_read"];
             // The guard keeps the division below from being by zero; when it is skipped, Buffer
@@ -90,8 +94,6 @@ from pg_stat_database where datname='" + ("" + CurrentParameterValue).Replace("'
                 var Ratio = ((blks_hit * 100) / ((blks_hit + blks_read)));
                 ResultTable.Rows[0]["Buffer"] = Ratio;
             }
-            // Counters are reset so the next poll sees only the delta since this one.
-            provider.ExecuteSelect("pg_stat_reset()", QueryCommandType.ProcedureOrFunction);
             
             return ResultTable;
         }

@@ -63,9 +63,8 @@ idx_blks_hit as AllIndex_Buffer_Hit
 from pg_statio_all_tables where relname='" + ("" + CurrentParameterValue).Replace("'", "''") + @"'";
             inUse = true;
 
-            ResultTable = provider.ExecuteSelect(query);
-            // Counters are reset after reading so each chart point covers one poll interval.
-            provider.ExecuteSelect("pg_stat_reset()", QueryCommandType.ProcedureOrFunction);
+            // The last reading is subtracted so each chart point covers one poll interval.
+            ResultTable = SubtractLastReading(provider.ExecuteSelect(query));
             
             return ResultTable;
         }

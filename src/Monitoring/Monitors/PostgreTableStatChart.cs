@@ -70,10 +70,9 @@ n_tup_del as Rows_Deleted
 from pg_stat_all_tables where relname='" + ("" + CurrentParameterValue).Replace("'", "''") + @"'";
             inUse = true;
 
-            ResultTable = provider.ExecuteSelect(query);
-            // Resetting the counters after each read makes the next poll show only activity since
-            // this one, so every chart point is a per-interval delta.
-            provider.ExecuteSelect("pg_stat_reset()", QueryCommandType.ProcedureOrFunction);
+            // Each poll shows only the activity since the last one, so every chart point is a
+            // per-interval delta.
+            ResultTable = SubtractLastReading(provider.ExecuteSelect(query));
             
             return ResultTable;
         }
