@@ -557,7 +557,8 @@ namespace Cymevio.Database.Monitor
         }
         /// <summary>
         /// Returns the existing provider without reconnecting once one is assigned. On failure it
-        /// stores the message, clears Connected and returns null instead of throwing.
+        /// stores the message, clears Connected and the provider, so the next call tries again, and
+        /// returns null instead of throwing.
         /// </summary>
         public DatabaseProvider Connect()
         {
@@ -574,6 +575,7 @@ namespace Cymevio.Database.Monitor
             {
                 ConnectionFailedMsg = e.Message;
                 Connected = false;
+                provider = null;
                 return null;
             }
             

@@ -80,7 +80,7 @@ namespace Cymevio.Database.Monitoring
             this.cbParameter.ItemHeight = 19;
             this.cbParameter.Name = "cbParameter";
             this.cbParameter.Visible = false;
-            this.cbParameter.Click += new System.EventHandler(this.cbParameter_Click);
+            this.cbParameter.SelectedIndexChanged += new System.EventHandler(this.cbParameter_SelectedIndexChanged);
             // 
             // btnStart
             // 

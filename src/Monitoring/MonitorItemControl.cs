@@ -102,6 +102,8 @@ namespace Cymevio.Database.Monitoring
         {
             MonitorItem itemToRun = baseVisualizer.monItem;
             List<string> parameterData = itemToRun.GetParametersData();
+            // A restart lists the values anew and keeps the chosen one when it is still there.
+            cbParameter.Items.Clear();
             foreach (string parameter in parameterData)
             {
                 cbParameter.Items.Add(parameter);
@@ -110,7 +112,7 @@ namespace Cymevio.Database.Monitoring
 
             // An empty list leaves the combo with no selection.
             if (parameterData.Count > 0)
-                cbParameter.SelectedIndex = 0;
+                cbParameter.SelectedIndex = Math.Max(0, parameterData.IndexOf(itemToRun.CurrentParameterValue));
 
         }
         public void Start()
@@ -125,6 +127,9 @@ namespace Cymevio.Database.Monitoring
                     ShowError(monItem.ConnectionFailedMsg);
                     return;
                 }
+                // A retry that connects puts the visualizer back in place of the message.
+                if (!panelMain.Controls.Contains(baseVisualizer))
+                    CleanError();
             }
             if (baseVisualizer.monItem.UseParameter)
             {
@@ -176,10 +181,10 @@ namespace Cymevio.Database.Monitoring
         }
 
         /// <summary>
-        /// Copies the chosen value into the monitor item; with nothing selected the previous value
-        /// stays.
+        /// Copies the chosen value into the monitor item once the selection has changed; with
+        /// nothing selected the previous value stays.
         /// </summary>
-        private void cbParameter_Click(object sender, EventArgs e)
+        private void cbParameter_SelectedIndexChanged(object sender, EventArgs e)
         {
             if (cbParameter.SelectedItem != null)
                 monItem.CurrentParameterValue = cbParameter.SelectedItem.ToString();

@@ -99,7 +99,8 @@ namespace DevComponents.DotNetBar
         protected override Control CreateControl() { return new Button { AutoSize = true }; }
     }
 
-    /// <summary>A drop-down list; picking a value, also from code, raises Click.</summary>
+    /// <summary>A drop-down list; a click on it raises Click, picking a value, also from code,
+    /// raises SelectedIndexChanged.</summary>
     public class ComboBoxItem : BaseItem
     {
         ComboBox Combo { get { return (ComboBox)Control; } }
@@ -109,10 +110,11 @@ namespace DevComponents.DotNetBar
         public ComboBox.ObjectCollection Items { get { return Combo.Items; } }
         public int SelectedIndex { get { return Combo.SelectedIndex; } set { Combo.SelectedIndex = value; } }
         public object SelectedItem { get { return Combo.SelectedItem; } set { Combo.SelectedItem = value; } }
+        public event EventHandler SelectedIndexChanged;
         protected override Control CreateControl()
         {
             var combo = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList };
-            combo.SelectedIndexChanged += (s, e) => RaiseClick();
+            combo.SelectedIndexChanged += (s, e) => SelectedIndexChanged?.Invoke(this, e);
             return combo;
         }
     }

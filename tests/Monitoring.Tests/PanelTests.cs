@@ -67,6 +67,10 @@ namespace Monitoring.Tests
             Assert.Contains("monitor", databases.Items.Cast<string>());
             databases.SelectedItem = "monitor";
             Assert.Equal("monitor", statistics.CurrentParameterValue);
+            statistics.Item.Stop();
+            statistics.Item.Start();
+            Assert.Equal(databases.Items.Cast<string>().Distinct(), databases.Items.Cast<string>());
+            Assert.Equal("monitor", databases.SelectedItem);
             statistics.Item.DoWork();
             Ui.PumpUntil(() => statistics.Series.All(s => s.Points.Count > 0));
         }
@@ -140,10 +144,16 @@ namespace Monitoring.Tests
         public void AWrongPasswordShowsTheConnectionMessage()
         {
             MonitorDataContainer container = Containers.For(ProviderType.PostgreSQL);
-            ClickTile(Show(Servers.PostgreSQL("wrong"), container), 0);
+            ConnectionData cd = Servers.PostgreSQL("wrong");
+            MonitorPanelControl panel = ClickTile(Show(cd, container), 0);
             MonitorItem item = container.Items[0].Items[0];
             Assert.NotEmpty(item.ConnectionFailedMsg);
             Assert.Equal(item.ConnectionFailedMsg, ItemPanel(item).Text);
+
+            cd.ConnectionString = Servers.PostgreSQL().ConnectionString;
+            item.Item.Start();
+            Assert.True(item.Connected);
+            Assert.Contains(panel.Visualizers.First(), ItemPanel(item).Controls.Cast<Control>());
         }
     }
 }
