@@ -18,7 +18,7 @@ namespace Cymevio.Database.Monitor
     /// </summary>
     public class MonitorBaseData
     {
-        string title = string.Empty;
+        string _name = string.Empty;
         string _title = string.Empty;
         string _description = string.Empty;
 
@@ -31,8 +31,8 @@ namespace Cymevio.Database.Monitor
         /// </summary>
         public string Name
         {
-            get { return title; }
-            set { title = value; Title = value; }
+            get { return _name; }
+            set { _name = value; Title = value; }
         }
         public string Title
         {
@@ -134,7 +134,7 @@ namespace Cymevio.Database.Monitor
         /// Reads and writes summed per database. Passing NULL, NULL to sys.dm_io_virtual_file_stats
         /// covers every database and file, and the join adds the names.
         /// </summary>
-        MonitorGroup MOnitorIOForDatabases()
+        MonitorGroup MonitorIOForDatabases()
         {
             MonitorGroup MG = new MonitorGroup();
 
@@ -182,7 +182,7 @@ namespace Cymevio.Database.Monitor
         /// CPU and memory per database, summed over the sysprocesses rows attached to it at query
         /// time, so a figure can drop when a session ends.
         /// </summary>
-        MonitorGroup MOnitorCPUUsage()
+        MonitorGroup MonitorCPUUsage()
         {
             MonitorGroup MG = new MonitorGroup();
 
@@ -233,10 +233,7 @@ namespace Cymevio.Database.Monitor
     public class MonitorItem : MonitorBaseData
     {
         bool _Enable3D = false;
-        /// <summary>
-        /// Backs PercentForHeight.
-        /// </summary>
-        float _PercentForTile = 0;
+        float _PercentForHeight = 0;
         string _RotateColumns = "";
         
         public DataTable ResultTable = new DataTable();
@@ -247,11 +244,11 @@ namespace Cymevio.Database.Monitor
 
         DatabaseProvider provider;
         Cymevio.Framework.Data.ConnectionData _Connection;
-        Type _QueryCommandType;
+        Type _DataQueryType;
         bool _useParentData = false;
         bool useOriginalResult = false;
-        bool _NewTable;
-        bool _ConvertData;
+        bool _UseResultTable;
+        bool _AggregateResult;
         string _AxisYTitle = string.Empty;
         string _AxisXTitle = string.Empty;
         bool _DynamicSeries = true;
@@ -267,7 +264,7 @@ namespace Cymevio.Database.Monitor
         int _numberOfPointsInChart = 100;
         string _TableName = string.Empty;
         string _SerieFields = string.Empty;
-        string _filteredFields = string.Empty;
+        string _OmitFields = string.Empty;
         VisualizeStyle visualize = VisualizeStyle.Chart;
         bool _LiveChart = false;
         bool _AddSeriesFromColumns = true;
@@ -314,8 +311,8 @@ namespace Cymevio.Database.Monitor
         }
         public float PercentForHeight
         {
-            set { _PercentForTile = value; }
-            get { return _PercentForTile; }
+            set { _PercentForHeight = value; }
+            get { return _PercentForHeight; }
         }
         public string RotateColumns
         {
@@ -369,8 +366,8 @@ namespace Cymevio.Database.Monitor
         }
         public Type DataQueryType
         {
-            set { _QueryCommandType = value; }
-            get { return _QueryCommandType; }
+            set { _DataQueryType = value; }
+            get { return _DataQueryType; }
         }
         /// <summary>
         /// Setting it also switches to the group's DataManager, so MonitorGroup must be set first
@@ -398,8 +395,8 @@ namespace Cymevio.Database.Monitor
         }
         public bool UseResultTable
         {
-            set { _NewTable = value; }
-            get { return _NewTable; }
+            set { _UseResultTable = value; }
+            get { return _UseResultTable; }
         }
         public bool DynamicSeries
         {
@@ -408,8 +405,8 @@ namespace Cymevio.Database.Monitor
         }
         public bool AggregateResult
         {
-            set { _ConvertData = value; }
-            get { return _ConvertData; }
+            set { _AggregateResult = value; }
+            get { return _AggregateResult; }
         }
         public string Function
         {
@@ -469,8 +466,8 @@ namespace Cymevio.Database.Monitor
         }
         public string OmitFields
         {
-            set { _filteredFields = value; }
-            get { return _filteredFields; }
+            set { _OmitFields = value; }
+            get { return _OmitFields; }
         }
         public bool AddSeriesFromColumns
         {
@@ -551,9 +548,9 @@ namespace Cymevio.Database.Monitor
             lastReadingParameter = CurrentParameterValue;
             return table;
         }
-        public void AddColumn(DataTable table, string column, Type ttt)
+        public void AddColumn(DataTable table, string column, Type type)
         {
-            table.Columns.Add(column, ttt).SetOrdinal(0);
+            table.Columns.Add(column, type).SetOrdinal(0);
         }
         /// <summary>
         /// Returns the existing provider without reconnecting once one is assigned. On failure it
