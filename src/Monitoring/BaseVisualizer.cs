@@ -171,8 +171,7 @@ namespace Cymevio.Database.Monitoring
             try
             {
 
-                DataTable dr = monItem.DataManager.GetData(monItem.Provider, monItem);
-                return dr;
+                return monItem.DataManager.GetData(monItem.Provider, monItem);
             }
             catch (Exception e)
             {

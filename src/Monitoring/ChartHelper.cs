@@ -37,9 +37,7 @@ namespace Cymevio.Database.Monitoring
 
             series1.BorderWidth = 2;
 
-            Color rndomColor = GetRandomColor();
-
-            series1.Color = rndomColor;
+            series1.Color = GetRandomColor();
             
 
             series1.ToolTip = "Value:#VAL";
@@ -54,7 +52,7 @@ namespace Cymevio.Database.Monitoring
         /// <summary>
         /// One shared instance, so quick successive calls do not reuse the same time-based seed.
         /// </summary>
-        private static System.Random randonGen = new System.Random();
+        private static System.Random random = new System.Random();
 
         /// <summary>
         /// Picks a random KnownColor and redraws while it is White or WhiteSmoke; other pale or
@@ -63,12 +61,12 @@ namespace Cymevio.Database.Monitoring
         private static Color GetRandomColor()
         {
             Array values = Enum.GetValues(typeof(KnownColor));
-            KnownColor randomColor = (KnownColor)values.GetValue(randonGen.Next(values.Length));
+            KnownColor randomColor = (KnownColor)values.GetValue(random.Next(values.Length));
             Color result = System.Drawing.Color.FromKnownColor(randomColor);
 
             while (result == Color.White || result == Color.WhiteSmoke)
             {
-                randomColor = (KnownColor)values.GetValue(randonGen.Next(values.Length));
+                randomColor = (KnownColor)values.GetValue(random.Next(values.Length));
                 result = System.Drawing.Color.FromKnownColor(randomColor);
             }
 

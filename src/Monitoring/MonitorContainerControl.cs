@@ -19,7 +19,7 @@ namespace Cymevio.Database.Monitoring
     /// </summary>
     public class MonitorContainerControl : SlidePanel    
     {
-        private AnimationHelper animaHelper;
+        private AnimationHelper animationHelper;
         MonitorDataContainer mondc = new MonitorDataContainer();
         DatabaseProvider provider;
         Cymevio.Framework.Data.ConnectionData cd;
@@ -27,7 +27,7 @@ namespace Cymevio.Database.Monitoring
         {
             InitializeComponent();
             this.Dock = System.Windows.Forms.DockStyle.Fill;
-            animaHelper = new AnimationHelper(animator);            
+            animationHelper = new AnimationHelper(animator);            
             // With a 5000 ms interval, timerRealTime_Tick polls every 5 seconds.
             timerRealTime.Interval = 5000;
         }
@@ -104,8 +104,7 @@ namespace Cymevio.Database.Monitoring
                 // Start/Stop rely on both links.
                 metroTileItem1.Tag = monicon;
                 metroTileItem1.Click += new System.EventHandler(metroTileItem1_Click);
-                eMetroTileColor c = (eMetroTileColor)i;
-                metroTileItem1.TileColor = c;
+                metroTileItem1.TileColor = (eMetroTileColor)i;
                 metroTileItem1.AnimationEnabled = true;
                 metroTileItem1.AnimationDuration = 1000;
                 metroTileItem1.AutoRotateFramesInterval = 2000;
@@ -122,7 +121,7 @@ namespace Cymevio.Database.Monitoring
                 }
             }
 
-            animaHelper.animator.AllAnimationsCompleted += new EventHandler(animator_AllAnimationsCompleted);
+            animationHelper.animator.AllAnimationsCompleted += new EventHandler(animator_AllAnimationsCompleted);
         }
 
         /// <summary>
@@ -185,7 +184,7 @@ namespace Cymevio.Database.Monitoring
 
             CurrentPanel = micon;
 
-            animaHelper.animator.WaitAllAnimations();
+            animationHelper.animator.WaitAllAnimations();
 
             Start(CurrentPanel.Tag as MonitorGroup);
 
@@ -206,7 +205,7 @@ namespace Cymevio.Database.Monitoring
             micon.BringToFront();
             foreach (BaseVisualizer item in micon.Visualizers)
             {
-                animaHelper.DoAnimation(item);
+                animationHelper.DoAnimation(item);
             }
         }
          

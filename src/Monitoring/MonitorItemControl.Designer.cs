@@ -90,7 +90,7 @@ namespace Cymevio.Database.Monitoring
             this.btnStart.Name = "btnStart";
             this.btnStart.Text = "Start";
             this.btnStart.Tooltip = "Start";
-            this.btnStart.Click += new System.EventHandler(this.btnOpen_Click);
+            this.btnStart.Click += new System.EventHandler(this.btnStart_Click);
             // 
             // btnStop
             // 

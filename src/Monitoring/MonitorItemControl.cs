@@ -160,7 +160,7 @@ namespace Cymevio.Database.Monitoring
 
         #endregion
 
-        private void btnOpen_Click(object sender, EventArgs e)
+        private void btnStart_Click(object sender, EventArgs e)
         {
             Start();
         }
