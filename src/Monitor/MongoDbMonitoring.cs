@@ -15,22 +15,22 @@ namespace Cymevio.Database.Monitor
         public MongoDbMonitoring()
         {
             DbEngine = ProviderType.MongoDB;
-            GetMemNetworkStatus();
-            GeNetworkStatus();
+            GetMemoryStatus();
+            GetNetworkStatus();
             GetOpCountersStatus();
             GetConnectionIndexStatus();
         }
-        MonitorGroup GetMemNetworkStatus()
+        MonitorGroup GetMemoryStatus()
         {
-            var mongoItem = new MonitorGroup();
-            Items.Add(mongoItem);
-            mongoItem.Name = "Memory";
+            var mongoGroup = new MonitorGroup();
+            Items.Add(mongoGroup);
+            mongoGroup.Name = "Memory";
             #region Memory Status
             var memorystat = new MonitorItem();
             memorystat.Name = "Memory Status";
             memorystat.Title = "Memory Status";
 
-            mongoItem.Items.Add(memorystat);
+            mongoGroup.Items.Add(memorystat);
             memorystat.Live = true;
             memorystat.Visualize = MonitorItem.VisualizeStyle.Chart;
             // TableName picks which sub-document of the serverStatus result fills this item's
@@ -47,20 +47,20 @@ namespace Cymevio.Database.Monitor
 
             #endregion
 
-            return mongoItem;
+            return mongoGroup;
         }
-        MonitorGroup GeNetworkStatus()
+        MonitorGroup GetNetworkStatus()
         {
-            var mongoItem = new MonitorGroup();
-            Items.Add(mongoItem);
-            mongoItem.Name = "Network";
+            var mongoGroup = new MonitorGroup();
+            Items.Add(mongoGroup);
+            mongoGroup.Name = "Network";
           
             #region Network Status
             var networkstat = new MonitorItem();
             networkstat.Name = "Network Status";
             networkstat.Title = "Network Status";
 
-            mongoItem.Items.Add(networkstat);
+            mongoGroup.Items.Add(networkstat);
             networkstat.Live = true;
             networkstat.Visualize = MonitorItem.VisualizeStyle.Chart;
             networkstat.TableName = "serverStatus_network";
@@ -73,14 +73,14 @@ namespace Cymevio.Database.Monitor
 
 
             #endregion
-            return mongoItem;
+            return mongoGroup;
 
         }
         MonitorGroup GetOpCountersStatus()
         {
-            var mongoItem = new MonitorGroup();
-            Items.Add(mongoItem);
-            mongoItem.Name = "Operation";
+            var mongoGroup = new MonitorGroup();
+            Items.Add(mongoGroup);
+            mongoGroup.Name = "Operation";
 
           
             #region OpCounters Status
@@ -88,7 +88,7 @@ namespace Cymevio.Database.Monitor
             stat.Name = "opcounters";
             stat.Title = "Operation Status";
 
-            mongoItem.Items.Add(stat);
+            mongoGroup.Items.Add(stat);
             stat.Live = true;
             stat.Visualize = MonitorItem.VisualizeStyle.Chart;
             stat.TableName = "serverStatus_opcounters";
@@ -108,7 +108,7 @@ namespace Cymevio.Database.Monitor
             stat.Name = "opcountersRepl";
             stat.Title = "Operation Replica Status";
 
-            mongoItem.Items.Add(stat);
+            mongoGroup.Items.Add(stat);
             stat.Live = true;
             stat.Visualize =MonitorItem.VisualizeStyle.Chart;
             stat.TableName = "serverStatus_opcountersRepl";
@@ -122,16 +122,16 @@ namespace Cymevio.Database.Monitor
             ChartHelper.AddSerie("query", stat);
             ChartHelper.AddSerie("delete", stat);
             #endregion
-            return mongoItem;
+            return mongoGroup;
 
         }
         MonitorGroup GetConnectionIndexStatus()
         {
-            var mongoItem = new MonitorGroup();
-            Items.Add(mongoItem);
+            var mongoGroup = new MonitorGroup();
+            Items.Add(mongoGroup);
             // The double ampersand in this name appears as a literal ampersand when the text is
             // shown in a WinForms control.
-            mongoItem.Name = "Connection&&Index";
+            mongoGroup.Name = "Connection&&Index";
           
            
                 #region Connections Status
@@ -139,7 +139,7 @@ namespace Cymevio.Database.Monitor
                 stat.Name  = "Connections Status";
                 stat.Title = "Connections Status";
 
-                mongoItem.Items.Add(stat);
+                mongoGroup.Items.Add(stat);
                 stat.Live = true;
                 stat.Visualize = MonitorItem.VisualizeStyle.Chart;
                 stat.TableName = "serverStatus_connections";
@@ -155,7 +155,7 @@ namespace Cymevio.Database.Monitor
 
                 #region Index Status
                 stat = new MonitorItem();
-                mongoItem.Items.Add(stat);
+                mongoGroup.Items.Add(stat);
                 stat.Name = "Index Status";
                 stat.Title = "Index Status";
                 stat.Live = true;
@@ -168,7 +168,7 @@ namespace Cymevio.Database.Monitor
                 ChartHelper.AddSerie("hits", stat);
                 ChartHelper.AddSerie("misses", stat);
                 #endregion
-            return mongoItem;
+            return mongoGroup;
         }
     }
 }

@@ -22,23 +22,23 @@ namespace Cymevio.Database.Monitoring
             Live = true;
             // Chart item; it has no query of its own and reads the parent's ResultTable, so its
             // series names must match the ResultTable column names added below.
-            var grp = new MonitorItem(this);
-            Items.Add(grp);
-            grp.Name = "PerformanceCounters";
-            grp.Title = "Performance Counters";
-            grp.UseResultTable = true;
-            grp.Live = true;
-            grp.AggregateResult = false;
-            grp.Function = "";
-            grp.ColumnName = "";
-            grp.DataQuery = "";
-            grp.UseParentData = true;
-            grp.DataManager = DataManager;
-            grp.AddSeriesFromColumns = false;
-            ChartHelper.AddSerie("Buffer cache hit ratio (95+)", grp, System.Windows.Forms.DataVisualization.Charting.SeriesChartType.Line);
-            ChartHelper.AddSerie("Parse to execute ratio (<0.3)", grp, System.Windows.Forms.DataVisualization.Charting.SeriesChartType.Line);
-            ChartHelper.AddSerie("Parse CPU to total CPU ratio (<30)", grp, System.Windows.Forms.DataVisualization.Charting.SeriesChartType.Line);
-            ChartHelper.AddSerie("Shared pool free (~0)", grp, System.Windows.Forms.DataVisualization.Charting.SeriesChartType.Line);
+            var chartItem = new MonitorItem(this);
+            Items.Add(chartItem);
+            chartItem.Name = "PerformanceCounters";
+            chartItem.Title = "Performance Counters";
+            chartItem.UseResultTable = true;
+            chartItem.Live = true;
+            chartItem.AggregateResult = false;
+            chartItem.Function = "";
+            chartItem.ColumnName = "";
+            chartItem.DataQuery = "";
+            chartItem.UseParentData = true;
+            chartItem.DataManager = DataManager;
+            chartItem.AddSeriesFromColumns = false;
+            ChartHelper.AddSerie("Buffer cache hit ratio (95+)", chartItem, System.Windows.Forms.DataVisualization.Charting.SeriesChartType.Line);
+            ChartHelper.AddSerie("Parse to execute ratio (<0.3)", chartItem, System.Windows.Forms.DataVisualization.Charting.SeriesChartType.Line);
+            ChartHelper.AddSerie("Parse CPU to total CPU ratio (<30)", chartItem, System.Windows.Forms.DataVisualization.Charting.SeriesChartType.Line);
+            ChartHelper.AddSerie("Shared pool free (~0)", chartItem, System.Windows.Forms.DataVisualization.Charting.SeriesChartType.Line);
             // These column names must match both the series names above and the NAME values the
             // statistics query returns, or the cell stays empty.
             ResultTable.Columns.Add("Buffer cache hit ratio (95+)", typeof(double));
@@ -101,7 +101,7 @@ namespace Cymevio.Database.Monitoring
 
                 }
                 // colorize the warnings
-                OriginalResultTable.Columns.Add("Warning").SetOrdinal(0); ;
+                OriginalResultTable.Columns.Add("Warning").SetOrdinal(0);
                 // Each check is skipped when the NAME is absent or its VALUE is DBNull; a
                 // non-numeric VALUE makes double.Parse throw.
                 var dr = GetInfoValue(OriginalResultTable, "Buffer cache hit ratio (95+)");

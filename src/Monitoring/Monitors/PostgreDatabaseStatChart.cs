@@ -46,13 +46,13 @@ namespace Cymevio.Database.Monitoring.Monitors
 
         public override List<string> GetParametersData()
         {
-            var l = new List<string>();
-            var t = Provider.ExecuteSelect(ParameterQuery);
-            foreach (DataRow r in t.Rows)
+            var result = new List<string>();
+            var table = Provider.ExecuteSelect(ParameterQuery);
+            foreach (DataRow row in table.Rows)
             {
-                l.Add(r[0].ToString());
+                result.Add(row[0].ToString());
             }
-            return l;
+            return result;
         }
 
         public override DataTable GetMonitorData(Cymevio.Database.Provider.DatabaseProvider provider)
@@ -91,8 +91,7 @@ from pg_stat_database where datname='" + ("" + CurrentParameterValue).Replace("'
             if (blks_hit > 0)
             {
                 // Integer percent, truncated: 950 hits and 50 reads give 95000 / 1000 = 95.
-                var Ratio = ((blks_hit * 100) / ((blks_hit + blks_read)));
-                ResultTable.Rows[0]["Buffer"] = Ratio;
+                ResultTable.Rows[0]["Buffer"] = (blks_hit * 100) / (blks_hit + blks_read);
             }
             
             return ResultTable;

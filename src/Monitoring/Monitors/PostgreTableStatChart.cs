@@ -44,13 +44,13 @@ namespace Cymevio.Database.Monitoring.Monitors
 
         public override List<string> GetParametersData()
         {
-            var l = new List<string>();
-            var t = Provider.ExecuteSelect(ParameterQuery);
-            foreach (DataRow r in t.Rows)
+            var result = new List<string>();
+            var table = Provider.ExecuteSelect(ParameterQuery);
+            foreach (DataRow row in table.Rows)
             {
-                l.Add(r[0].ToString());
+                result.Add(row[0].ToString());
             }
-            return l;
+            return result;
         }
 
         public override DataTable GetMonitorData(Cymevio.Database.Provider.DatabaseProvider provider)

@@ -40,22 +40,22 @@ namespace Cymevio.Database.Monitoring.Monitors
         /// </summary>
         public override System.Collections.Generic.List<string> GetParametersData()
         {
-            System.Collections.Generic.List<string> dss = new System.Collections.Generic.List<string>();
-            DataTable res = Provider.ExecuteSelect(ParameterQuery);
-            foreach (DataRow item in res.Rows)
+            System.Collections.Generic.List<string> result = new System.Collections.Generic.List<string>();
+            DataTable resTable = Provider.ExecuteSelect(ParameterQuery);
+            foreach (DataRow row in resTable.Rows)
             {
-                dss.Add(item[0].ToString());
+                result.Add(row[0].ToString());
             }
-            return dss;
+            return result;
         }
 
         public override DataTable GetMonitorData(DatabaseProvider provider)
         {
-            string newdb = string.Format(@"
+            string query = string.Format(@"
             select  * from pg_stat_all_tables");
             inUse = true;
             // The result is stored in ResultTable as well as returned.
-            ResultTable = provider.ExecuteSelect(newdb);
+            ResultTable = provider.ExecuteSelect(query);
 
             return ResultTable;
         }

@@ -107,8 +107,7 @@ SELECT
 ";
 
             // The column names in the final SELECT are what the grid shows as headers.
-            DataTable table = provider.ExecuteSelect(query);
-            return table;
+            return provider.ExecuteSelect(query);
         }
     }
 }

@@ -112,8 +112,7 @@ SELECT
 	order by EstimatedRows DESC
 ";
 
-            DataTable dtresult = provider.ExecuteSelect(sql);
-            return dtresult;
+            return provider.ExecuteSelect(sql);
         }
     }
 }

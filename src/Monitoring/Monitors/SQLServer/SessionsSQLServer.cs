@@ -24,8 +24,7 @@ namespace Cymevio.Database.Monitoring.Monitors.SQLServer
             string query = @"            
 SELECT dec.client_net_address as IP, des.host_name as Host, COUNT(dec.session_id) AS Connections, des.program_name as Program FROM sys.dm_exec_sessions AS des INNER JOIN sys.dm_exec_connections AS dec ON des.session_id = dec.session_id GROUP BY dec.client_net_address, des.program_name, des.host_name ORDER BY Connections desc
    ";
-            var newdt = provider.ExecuteSelect(query);
-            return newdt;
+            return provider.ExecuteSelect(query);
         }
 
        

@@ -36,8 +36,7 @@ ORDER BY r.total_elapsed_time DESC";
             result.Clear();
             // The provider returns a fresh table, and that table, not the cleared field, is what
             // the caller gets.
-            DataTable ds = provider.ExecuteSelect(whoisActive);
-            return ds;
+            return provider.ExecuteSelect(whoisActive);
         }
     }
 }
