@@ -39,7 +39,7 @@ namespace Cymevio.Database.Monitoring
             string projectFile="";
             if (args.Length > 0)
             {
-                projectFile = args[0].ToString();
+                projectFile = args[0];
             }
             // Settings have to be read before appSettings is published and before the
             // OpenLastProject check.

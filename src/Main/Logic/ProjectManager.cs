@@ -33,7 +33,7 @@ namespace Cymevio.Database.Main.Logic
         /// Key passed to both encryption and decryption, so changing it makes existing project
         /// files unreadable.
         /// </summary>
-        private string sfr = "<PROJECT_FILE_KEY>";
+        private string projectFileKey = "<PROJECT_FILE_KEY>";
 
         RijndaelHelper encHelper = RijndaelHelper.Create();
         #endregion
@@ -123,7 +123,7 @@ namespace Cymevio.Database.Main.Logic
         /// </summary>
         public bool ReadProject(String projectFile)
         {
-            bool backuped = true;
+            bool readOk = true;
 
             ProjectData tempProject;
             RemoveEvents();
@@ -138,7 +138,7 @@ namespace Cymevio.Database.Main.Logic
                     // serialized ProjectData.
                     Stream str = compress.ExractFile(projectFile, "data", "");
 
-                    tempProject = encHelper.DeserializeAndDecryptFile<ProjectData>(str, sfr);
+                    tempProject = encHelper.DeserializeAndDecryptFile<ProjectData>(str, projectFileKey);
                     // The stored path is ignored, so the project always points at the file it was
                     // opened from.
                     tempProject.ProjectFullPath = projectFile;
@@ -148,7 +148,7 @@ namespace Cymevio.Database.Main.Logic
                 {
                     ims.ShowErrorDialog("Could not open the project file or it is not a project file.");
                     tempProject = new ProjectData();
-                    backuped = false;
+                    readOk = false;
                 }
                 CurrentProject = tempProject;
             }
@@ -159,7 +159,7 @@ namespace Cymevio.Database.Main.Logic
                 return false;
             }
             AddEvents();
-            return backuped;
+            return readOk;
         }
 
         public void SaveProject()
@@ -171,7 +171,7 @@ namespace Cymevio.Database.Main.Logic
                 {
                     using (MemoryStream memoryStream = new MemoryStream())
                     {
-                        encHelper.SerializeAndEncryptFile(CurrentProject, memoryStream, sfr);
+                        encHelper.SerializeAndEncryptFile(CurrentProject, memoryStream, projectFileKey);
                         // The stream must be rewound, or the archive entry would be written from
                         // its end and come out empty.
                         memoryStream.Seek(0, SeekOrigin.Begin);
