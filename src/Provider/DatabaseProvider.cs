@@ -96,11 +96,17 @@ namespace Cymevio.Database.Provider
             return table;
         }
 
+        /// <summary>
+        /// Waits for a query that is still running on the connection.
+        /// </summary>
         public virtual void Dispose()
         {
             if (connection != null)
             {
-                connection.Dispose();
+                lock (connection)
+                {
+                    connection.Dispose();
+                }
             }
         }
     }
